@@ -223,7 +223,7 @@ public class UIHandler : MonoBehaviour
     IEnumerator FadeInMenu(RectTransform panel, Vector3 target, float speed)
     {
         panel.gameObject.SetActive(true);
-        float step = speed * Time.deltaTime * colorSpeed;
+        float step = speed * Time.unscaledDeltaTime * colorSpeed;
         float t = 0f;
         while (t <= 1f)
         {
@@ -256,6 +256,7 @@ public class UIHandler : MonoBehaviour
 
     public void GoToMenu()
     {
+        Time.timeScale = 1;
         SceneManager.LoadScene("MainMenu");
     }
 
@@ -274,12 +275,12 @@ public class UIHandler : MonoBehaviour
     }
     public void OpenOptionsMenu()
     {
-        StartCoroutine(FadeInMenu(menu, Vector3.zero, Time.deltaTime * 0.5f));
-        StartCoroutine(FadeInMenu(optionsMenu, Vector3.one, Time.deltaTime * 0.2f));
+        StartCoroutine(FadeInMenu(menu, Vector3.zero, Time.unscaledDeltaTime * 0.5f));
+        StartCoroutine(FadeInMenu(optionsMenu, Vector3.one, Time.unscaledDeltaTime * 0.2f));
     }
     public void CloseOptionsMenu()
     {
-        StartCoroutine(FadeInMenu(optionsMenu, Vector3.zero, Time.deltaTime * 0.5f));
-        StartCoroutine(FadeInMenu(menu, Vector3.one, Time.deltaTime * 0.2f));
+        StartCoroutine(FadeInMenu(optionsMenu, Vector3.zero, Time.unscaledDeltaTime * 0.5f));
+        StartCoroutine(FadeInMenu(menu, Vector3.one, Time.unscaledDeltaTime * 0.2f));
     }
 }
