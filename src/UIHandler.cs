@@ -246,10 +246,14 @@ public class UIHandler : MonoBehaviour
         deadScreenGO.SetActive(false);
         leftButton.gameObject.SetActive(true);
         rightButton.gameObject.SetActive(true);
+        healthPanel.gameObject.SetActive(true);
+        for (int i = 0; i < 3; i++)
+            (healthPanel.transform.GetChild(i).GetComponent<Image>()).color = Color.white;
+        playerHandler.colliderCount = 0;
         // Requires an active object named "GameController" that carries a GameHandler.
         GameObject.Find("GameController").GetComponent<GameHandler>().Restart();
         Time.timeScale = 1;
-        // objectsPassed is not reset here, so the next death screen shows the count carried over.
+        objectsPassed = 0;
         score = 0;
         scoreText.text = "score";
     }
