@@ -70,7 +70,7 @@ public class Game
         var ui = Find<UIHandler>("Canvas");
         Transform player = ui.player;
         string health = string.Concat(Enumerable.Range(0, 3).Select(i => ui.healthPanel.GetChild(i).GetComponent<Image>().color == Color.black ? "." : "#"));
-        screen.Append($" score: {ui.scoreText.text}  health: [{health}]  lane: {Math.Round(player.position.x + 5.5)}");
+        screen.Append($" score: {ui.scoreText.text}  health: {(ui.healthPanel.gameObject.activeSelf ? $"[{health}]" : "hidden")}  lane: {Math.Round(player.position.x + 5.5)}");
         screen.Append($"  speed: {Find<GameHandler>("GameController").globalSpeed:F2}\n  ahead:");
         foreach (var go in Engine.Objects.Where(g => g.GetComponent<Collider>() != null && g.transform != player && g.transform.position.z > player.position.z
                      && g.GetComponent<Renderer>().enabled && g.transform.localScale != Vector3.zero).OrderBy(g => g.transform.position.z))

@@ -174,7 +174,7 @@ public class GameTests : EngineTest
         GameObject killer = Die(2);
         Assert.False(killer.GetComponent<Collider>().isTrigger);
         Assert.False(PlayerHandler.alive);
-        Assert.Contains("health: [...]", game.Screen());
+        Assert.Equal(Color.black, UI.healthPanel.GetChild(0).GetComponent<Image>().color);
         Assert.Contains("dead: final score 150, objects passed 1, time 1.", game.Screen());
         Assert.Equal(150, PlayerPrefs.GetInt("score"));
         Assert.Contains("[ad] stand-in: no ad shown", console.ToString());
@@ -200,11 +200,12 @@ public class GameTests : EngineTest
         Place(1, 0);
         Die(2);
         Assert.Contains("[Main] score: score  health: [###]", game.Command("restart"));
-        Place(0, 0);
-        game.Command("wait 0.1");
+        game.Command("wait 1.3");
+        Spawned.First().transform.position = Player.position;
+        Assert.Contains("health: [##.]", game.Command("wait 0.1"));
         Assert.True(PlayerHandler.alive);
         Die(1);
-        Assert.Contains("dead: final score 0, objects passed 0,", game.Screen());
+        Assert.Contains("dead: final score 25, objects passed 1,", game.Screen());
     }
 
     [Fact]
