@@ -77,7 +77,6 @@ namespace UnityEngine
                 Resume(c => c.wait is WaitForFixedUpdate);
             }
             Time.deltaTime = dt;
-            Time.unscaledDeltaTime = FrameTime;
             Broadcast("Update");
             Resume(c => c.wait == null || c.wait is WaitForSeconds && time >= c.until);
             Resume(c => c.wait is WaitForEndOfFrame);
