@@ -33,8 +33,7 @@ namespace UnityEngine
         /// copies bring in.</summary>
         public static T Prefab<T>(T prefab) where T : Object
         {
-            var root = prefab as GameObject ?? ((Component)(object)prefab).gameObject;
-            foreach (var t in Hierarchy(root.transform)) objects.Remove(t.gameObject);
+            foreach (var t in Hierarchy(prefab.Holder.transform)) objects.Remove(t.gameObject);
             return prefab;
         }
 

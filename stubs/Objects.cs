@@ -25,7 +25,7 @@ namespace UnityEngine
         /// hierarchy point at the copies. For a component, its object is copied and the copy's component returned.</summary>
         static T Copy<T>(T original, Vector3? position, Quaternion rotation, Transform parent) where T : Object
         {
-            GameObject go = original as GameObject ?? ((Component)(object)original).gameObject;
+            GameObject go = original.Holder;
             var map = new Dictionary<Object, Object>();
             bool loading = Engine.loading;
             Engine.loading = true; // no messages until the copy is whole
@@ -79,6 +79,9 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
 
         internal virtual void Kill() => destroyed = true;
+
+        /// <summary>The object itself, or the object a component sits on.</summary>
+        internal GameObject Holder => this as GameObject ?? ((Component)this).gameObject;
     }
 
     public class GameObject : Object
