@@ -90,8 +90,8 @@ public class GameHandler : MonoBehaviour
         // s, at 2 every 0.6 s and 0.35 s.
         spawnTimerProps = 0.7f / globalSpeed;
         spawnTimer = 1.2f / globalSpeed;
-        // The step is per frame, not per second, so acceleration depends on frame rate.
-        globalSpeed = Mathf.Clamp(globalSpeed += 0.0015f, 0.1f, MaxSpeed);
+        // The step is per frame, not per second, so acceleration depends on frame rate; none while paused.
+        globalSpeed = Mathf.Clamp(globalSpeed += 0.0015f * Time.timeScale, 0.1f, MaxSpeed);
 
         if (!PlayerHandler.alive)
         {
@@ -206,8 +206,8 @@ public class GameHandler : MonoBehaviour
     private void _spawn()
     {
         var go = Instantiate<GameObject>(Obstacles[Random.Range(0, Obstacles.Count)]);
-        // The int overload excludes 5, giving -4..4. After the half-unit shift both -1 and 0 land
-        // on -0.5, so that lane is twice as likely.
+        // The int overload excludes 5, giving -4..4. The half-unit shift puts -4..0 on -4.5..-0.5
+        // and 1..4 on 1.5..4.5.
         float randX = Random.Range(-4, 5);
         randX += (randX > 0) ? 0.5f : -0.5f;
 

@@ -37,8 +37,11 @@ public class PlayerHandler : MonoBehaviour
     void Start ()
     {
         charRenderer = GetComponent<Renderer>();
+        target = transform.position;
 
         // Music settings
+        GameObject _oldMusic = GameObject.Find("Music"); // the song of the scene loaded before
+        if (_oldMusic != null) Destroy(_oldMusic);
         GameObject _Music = new GameObject("Music"); // instantiate new music
         AudioSource _musicAudioSource = _Music.AddComponent<AudioSource>(); // add a new audio clip component
         // Integer Random.Range excludes the maximum; an empty list makes the index throw.
@@ -61,7 +64,7 @@ public class PlayerHandler : MonoBehaviour
         }
         currentMove++;
         // At 60 fps the speed argument is about 0.0167 * 400 = 6.7.
-        StartCoroutine(MoveFromTo(transform.position, transform.position + Vector3.right, Time.deltaTime * speed));
+        StartCoroutine(MoveFromTo(transform.position, target += Vector3.right, Time.deltaTime * speed));
     }
 
     public void MoveLeft()
@@ -71,7 +74,7 @@ public class PlayerHandler : MonoBehaviour
             return;
         }
         currentMove--;
-        StartCoroutine(MoveFromTo(transform.position, transform.position + Vector3.left, Time.deltaTime * speed));
+        StartCoroutine(MoveFromTo(transform.position, target += Vector3.left, Time.deltaTime * speed));
     }
 
     IEnumerator MoveFromTo(Vector3 a, Vector3 b, float speed)
@@ -91,7 +94,7 @@ public class PlayerHandler : MonoBehaviour
 
           // Move from our previous location toward our new location, using
           // Lerp (linear interpolation) to describe our motion.
-          transform.position = Vector3.Lerp(a, b, t);
+          transform.position = Vector3.Lerp(a, target, t);
 
           // Wait for one frame before continuing the loop. Use FixedUpdate
           // if you are performing physics-based updates.
@@ -99,7 +102,7 @@ public class PlayerHandler : MonoBehaviour
         }
 
         // Finally, set our target destination.
-        transform.position = b;
+        transform.position = target;
       }
 
     void OnCollisionEnter(Collision collision)

@@ -162,7 +162,8 @@ public class UIHandler : MonoBehaviour
                     txt.color = Color.Lerp(txt.color, Color.clear, t);
                 yield return new WaitForFixedUpdate();
             }
-            txt.color = Color.clear;
+            if (txt != null)
+                txt.color = Color.clear;
         }
         else
         {

@@ -95,6 +95,11 @@ public class GameTests : EngineTest
         Assert.Equal(-4.5f, Player.position.x);
         Assert.Contains("lane: 10 ", Move("right", 10));
         Assert.Equal(4.5f, Player.position.x);
+        game.Command("left");
+        game.Command("left");
+        game.Command("right");
+        Assert.Contains("lane: 9 ", game.Command("wait 0.5"));
+        Assert.Equal(3.5f, Player.position.x);
     }
 
     /// <summary>Moves one lane at a time, each move done before the next.</summary>
@@ -214,6 +219,7 @@ public class GameTests : EngineTest
         game.Command("start");
         game.Command("wait 1.3");
         game.Command("pause");
+        float speed = Handler.globalSpeed;
         game.Command("wait 3");
         Assert.Equal(Vector3.one, UI.menu.localScale);
         float z = Spawned.First().transform.position.z;
@@ -227,6 +233,7 @@ public class GameTests : EngineTest
         Assert.Equal(Vector3.one, UI.menu.localScale);
         Assert.Equal(Vector3.zero, UI.optionsMenu.localScale);
         Assert.Equal(z, Spawned.First().transform.position.z);
+        Assert.Equal(speed, Handler.globalSpeed);
         game.Command("resume");
         Assert.False(UI.menu.gameObject.activeSelf);
         game.Command("wait 0.2");
@@ -252,5 +259,7 @@ public class GameTests : EngineTest
         Assert.Matches(@"\[sound\] Music: music [123]", console.ToString());
         game.Command("menu");
         Assert.Contains(music, Engine.Objects);
+        game.Command("start");
+        Assert.Single(Engine.Objects, g => g.name == "Music");
     }
 }
