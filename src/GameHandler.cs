@@ -91,7 +91,7 @@ public class GameHandler : MonoBehaviour
         spawnTimerProps = 0.7f / globalSpeed;
         spawnTimer = 1.2f / globalSpeed;
         // The step is per frame, not per second, so acceleration depends on frame rate; none while paused.
-        globalSpeed = Mathf.Clamp(globalSpeed += 0.0015f * Time.timeScale, 0.1f, MaxSpeed);
+        globalSpeed = Mathf.Clamp(globalSpeed + 0.0015f * Time.timeScale, 0.1f, MaxSpeed);
 
         if (!PlayerHandler.alive)
         {
@@ -205,17 +205,14 @@ public class GameHandler : MonoBehaviour
 
     private void _spawn()
     {
-        var go = Instantiate<GameObject>(Obstacles[Random.Range(0, Obstacles.Count)]);
+        var go = Instantiate(Obstacles[Random.Range(0, Obstacles.Count)]);
         // The int overload excludes 5, giving -4..4. The half-unit shift puts -4..0 on -4.5..-0.5
         // and 1..4 on 1.5..4.5.
         float randX = Random.Range(-4, 5);
         randX += (randX > 0) ? 0.5f : -0.5f;
 
-        go.transform.position = new Vector3(randX, 1f, _groundStartPosZ);
-
-
         // Crystals sit lower, at height 0.5.
-        if (!go.gameObject.CompareTag("Crystal"))
+        if (!go.CompareTag("Crystal"))
             go.transform.position = new Vector3(randX, 1f, _groundStartPosZ);
         else 
             go.transform.position = new Vector3(randX, 0.5f, _groundStartPosZ);
@@ -225,33 +222,33 @@ public class GameHandler : MonoBehaviour
 
     private void _spawnProp()
     {
-        var go = Instantiate<GameObject>(Props[Random.Range(0, Props.Count)]);
+        var go = Instantiate(Props[Random.Range(0, Props.Count)]);
 
         int rand = Random.Range(0, 2);
 
         // The prop kind is chosen by name; instantiated clones keep the prefab name as a prefix.
-        if (go.gameObject.name.Contains("Stone"))
+        if (go.name.Contains("Stone"))
         {
             // Left or right side at random, always at least 7 units off centre.
-            float xx = rand == 0 ? Random.Range(-25f, -7f) : Random.Range(7f, 25f);
+            float posX = rand == 0 ? Random.Range(-25f, -7f) : Random.Range(7f, 25f);
 
             // Props start 30 units beyond obstacles, at z 120.
-            go.transform.position = new Vector3(xx, _groundStartPosY, _groundStartPosZ + 30);
+            go.transform.position = new Vector3(posX, _groundStartPosY, _groundStartPosZ + 30);
 
             go.transform.rotation = Quaternion.Euler(Random.Range(0f, 360f), Random.Range(0f, 360f), Random.Range(0f, 360f));
             go.transform.localScale = new Vector3(Random.Range(5f, 15f), Random.Range(5f, 15f), Random.Range(5f, 15f));
         }
-        else if (go.gameObject.name.Contains("Mountain"))
+        else if (go.name.Contains("Mountain"))
         {
-            float xx = rand == 0 ? Random.Range(-50f, -25f) : Random.Range(25, 50f);
+            float posX = rand == 0 ? Random.Range(-50f, -25f) : Random.Range(25, 50f);
 
-            go.transform.position = new Vector3(xx, _groundStartPosY, _groundStartPosZ + 30);
+            go.transform.position = new Vector3(posX, _groundStartPosY, _groundStartPosZ + 30);
         }
         else
         {
-            float xx = rand == 0 ? Random.Range(-25f, -7f) : Random.Range(7f, 25f);
+            float posX = rand == 0 ? Random.Range(-25f, -7f) : Random.Range(7f, 25f);
 
-            go.transform.position = new Vector3(xx, _groundStartPosY, _groundStartPosZ + 30);
+            go.transform.position = new Vector3(posX, _groundStartPosY, _groundStartPosZ + 30);
         }
 
         _spawnedProps.Add(go);
