@@ -49,14 +49,12 @@ public class UIHandler : MonoBehaviour
         {
             EZCameraShake.CameraShaker.Instance.ShakeOnce(4f, 2f, .3f, 1f);
         }
-        // This local shadows the field. The field is only reached through this.score below.
-        int score;
         // A customScorePts of zero means "use the default", so the base is 5 points. An explicit
         // zero can never be awarded.
-        score = customScorePts == 0 ? 5 : customScorePts;
+        int points = customScorePts == 0 ? 5 : customScorePts;
         // Horizontal gap to the player, halved, truncated, plus one. A gap of 1.5 gives 1 (x5),
         // 3.0 gives 2 (x4), 4.0 or more gives 1.
-        int distanceMul = (int)(Mathf.Abs((go.transform.position.x - player.transform.position.x) / 2)) + 1;
+        int distanceMul = (int)Mathf.Abs((go.transform.position.x - player.transform.position.x) / 2) + 1;
         switch (distanceMul)
         {
             case 1:
@@ -79,13 +77,13 @@ public class UIHandler : MonoBehaviour
                 break;
         }
         // The total is base times multiplier, but the popup shows both parts separately.
-        this.score += score * distanceMul;
-        scoreText.text = this.score.ToString();
+        score += points * distanceMul;
+        scoreText.text = score.ToString();
 
-        SpawnPopupText(score, distanceMul);
+        SpawnPopupText(points, distanceMul);
     }
 
-    private void SpawnPopupText(int score, int distanceMul)
+    private void SpawnPopupText(int points, int distanceMul)
     {
         var popupTextTMP = Instantiate(popupText, Vector3.zero, Quaternion.identity, worldSpaceCanvas.transform);
         RectTransform popupRect = popupTextTMP.GetComponent<RectTransform>() == null ?
@@ -99,16 +97,16 @@ public class UIHandler : MonoBehaviour
         switch (distanceMul)
         {
             case 5:
-                popupTextText.text = score.ToString() + "x" + "<b><size=120%>" + distanceMul + "</b>";
+                popupTextText.text = points.ToString() + "x" + "<b><size=120%>" + distanceMul + "</b>";
                 break;
             case 4:
-                popupTextText.text = score.ToString() + "x" + "<b><size=75%>" + distanceMul + "<b>";
+                popupTextText.text = points.ToString() + "x" + "<b><size=75%>" + distanceMul + "<b>";
                 break;
             case 1:
-                popupTextText.text = score.ToString() + "x<size=60%>" + distanceMul;
+                popupTextText.text = points.ToString() + "x<size=60%>" + distanceMul;
                 break;
             default:
-                popupTextText.text = score.ToString() + "x<size=60%>" + distanceMul;
+                popupTextText.text = points.ToString() + "x<size=60%>" + distanceMul;
                 break;
         }
         popupTextText.color = new Color(r, g, b, 1f);
@@ -174,17 +172,17 @@ public class UIHandler : MonoBehaviour
     {
         // Health bars are emptied from the last child to the first. A bar counts as lost when it
         // is black. When all three are black the call does nothing.
-        if ((healthPanel.transform.GetChild(2).GetComponent<Image>()).color != Color.black)
+        if (healthPanel.transform.GetChild(2).GetComponent<Image>().color != Color.black)
         {
-            (healthPanel.transform.GetChild(2).GetComponent<Image>()).color = Color.black;
+            healthPanel.transform.GetChild(2).GetComponent<Image>().color = Color.black;
         }
-        else if ((healthPanel.transform.GetChild(1).GetComponent<Image>()).color != Color.black)
+        else if (healthPanel.transform.GetChild(1).GetComponent<Image>().color != Color.black)
         {
-            (healthPanel.transform.GetChild(1).GetComponent<Image>()).color = Color.black;
+            healthPanel.transform.GetChild(1).GetComponent<Image>().color = Color.black;
         }
-        else if ((healthPanel.transform.GetChild(0).GetComponent<Image>()).color != Color.black)
+        else if (healthPanel.transform.GetChild(0).GetComponent<Image>().color != Color.black)
         {
-            (healthPanel.transform.GetChild(0).GetComponent<Image>()).color = Color.black;
+            healthPanel.transform.GetChild(0).GetComponent<Image>().color = Color.black;
         }
     }
     public void DeadScreen()
@@ -249,7 +247,7 @@ public class UIHandler : MonoBehaviour
         rightButton.gameObject.SetActive(true);
         healthPanel.gameObject.SetActive(true);
         for (int i = 0; i < 3; i++)
-            (healthPanel.transform.GetChild(i).GetComponent<Image>()).color = Color.white;
+            healthPanel.transform.GetChild(i).GetComponent<Image>().color = Color.white;
         playerHandler.colliderCount = 0;
         // Requires an active object named "GameController" that carries a GameHandler.
         GameObject.Find("GameController").GetComponent<GameHandler>().Restart();
