@@ -15,6 +15,6 @@ public class DEMO_DestroyWindow : MonoBehaviour {
         callButton = GameObject.Find("bt_ShareLink");
         callButton.GetComponent<DEMO_CreateWindowShareLink>().windowIndicator = 0;
         // Destroys the parent object, taking the whole window and this child with it.
-        Destroy(transform.parent.transform.gameObject);
+        Destroy(transform.parent.gameObject);
     }
 }
